@@ -139,11 +139,12 @@ internal sealed class _SmallBasicProgram
                     Program.Delay(.1);
                     posicaobullety = posicaobullety - 0.01;
                     Shapes.Move(bullet, posicaobulletx, posicaobullety);
-                    // The hit test compares only horizontal positions, because the bullet rises in
-                    // a single column straight toward the demon's row.
-                    if (Primitive.ConvertToBoolean(Primitive.op_And(
+                    // A hit needs the demon in the bullet's column and the bullet not yet risen
+                    // past the demon's top, since a new demon can land lower than the one it replaced.
+                    if (Primitive.ConvertToBoolean(Primitive.op_And(Primitive.op_And(
                         posicaobulletx + bulletraio / 2 > posicaodemonx,
-                        posicaobulletx < posicaodemonx + demonlargura)))
+                        posicaobulletx < posicaodemonx + demonlargura),
+                        posicaobullety + bulletraio > posicaodemony)))
                     {
                         Shapes.Remove(demon);
                         spawndemon();
