@@ -140,7 +140,7 @@ internal sealed class _SmallBasicProgram
                     posicaobullety = posicaobullety - 0.01;
                     Shapes.Move(bullet, posicaobulletx, posicaobullety);
                     // A hit needs the demon in the bullet's column and the bullet not yet risen
-                    // past the demon's top, since a new demon can land lower than the one it replaced.
+                    // past the demon's top, since a new demon can land lower than the old one.
                     if (Primitive.ConvertToBoolean(Primitive.op_And(Primitive.op_And(
                         posicaobulletx + bulletraio / 2 > posicaodemonx,
                         posicaobulletx < posicaodemonx + demonlargura),
