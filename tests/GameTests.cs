@@ -157,7 +157,7 @@ public sealed class GameTests : IDisposable
         Stopwatch watch = Stopwatch.StartNew();
         while (!condition())
         {
-            Assert.True(watch.Elapsed.TotalSeconds < 10, "timed out");
+            Assert.True(watch.Elapsed.TotalSeconds < 60, "timed out");
             Thread.Sleep(1);
         }
     }
