@@ -8,7 +8,7 @@ internal sealed class _SmallBasicProgram
     private static Primitive fundoaltura;
     private static Primitive fundolargura;
     private static Primitive fundo;
-    private static Primitive solraio;
+    private static Primitive soldiametro;
     private static Primitive sol;
     private static Primitive posicaosolx;
     private static Primitive posicaosoly;
@@ -29,7 +29,7 @@ internal sealed class _SmallBasicProgram
     private static Primitive armaswitch;
     private static Primitive lastkey;
     private static Primitive bulletswitch;
-    private static Primitive bulletraio;
+    private static Primitive bulletdiametro;
     private static Primitive bullet;
     private static Primitive posicaobulletx;
     private static Primitive posicaobullety;
@@ -60,9 +60,9 @@ internal sealed class _SmallBasicProgram
         fundo = Shapes.AddRectangle(fundolargura, fundoaltura);
 
         // definind SUN
-        solraio = 150;
+        soldiametro = 150;
         GraphicsWindow.BrushColor = "Yellow";
-        sol = Shapes.AddEllipse(solraio, solraio);
+        sol = Shapes.AddEllipse(soldiametro, soldiametro);
         posicaosolx = 0;
         posicaosoly = 0;
         Shapes.Move(sol, posicaosolx, posicaosoly);
@@ -120,12 +120,12 @@ internal sealed class _SmallBasicProgram
             else
             {
                 bulletswitch = "True";
-                bulletraio = 15;
+                bulletdiametro = 15;
                 GraphicsWindow.BrushColor = "Gray";
-                bullet = Shapes.AddEllipse(bulletraio, bulletraio);
+                bullet = Shapes.AddEllipse(bulletdiametro, bulletdiametro);
                 // The bullet is centred over the gun's middle.
-                posicaobulletx = posicaoarmax + armalargura / 2 - bulletraio / 2;
-                posicaobullety = posicaoarmay - bulletraio;
+                posicaobulletx = posicaoarmax + armalargura / 2 - bulletdiametro / 2;
+                posicaobullety = posicaoarmay - bulletdiametro;
                 Shapes.Move(bullet, posicaobulletx, posicaobullety);
 
                 // The stopping height is taken from the demon's row when the shot starts, and is
@@ -142,9 +142,9 @@ internal sealed class _SmallBasicProgram
                     // A hit needs the demon in the bullet's column and the bullet not yet risen
                     // past the demon's top, since a new demon can land lower than the old one.
                     if (Primitive.ConvertToBoolean(Primitive.op_And(Primitive.op_And(
-                        posicaobulletx + bulletraio / 2 > posicaodemonx,
+                        posicaobulletx + bulletdiametro / 2 > posicaodemonx,
                         posicaobulletx < posicaodemonx + demonlargura),
-                        posicaobullety + bulletraio > posicaodemony)))
+                        posicaobullety + bulletdiametro > posicaodemony)))
                     {
                         Shapes.Remove(demon);
                         spawndemon();
